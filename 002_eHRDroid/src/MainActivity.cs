@@ -9,8 +9,6 @@ using Android.OS;
 using Android.Provider;
 using Android.Runtime;
 using Android.Webkit;
-using Android.Widget;
-using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using Xamarin.Essentials;
 
