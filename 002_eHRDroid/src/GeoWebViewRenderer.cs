@@ -109,7 +109,7 @@ namespace eHR.Droid
                             Android.OS.StrictMode.SetVmPolicy((new VmPolicy.Builder()).Build());
                             CreateDirectoryForPictures();
                             _file = new Java.IO.File(_dir, String.Format("ehr_{0}.jpg", Guid.NewGuid()));
-                            activity.mCameraPhotoPath = "file:" + Android.Net.Uri.FromFile(_file);
+                            activity.mCameraPhotoPath = Android.Net.Uri.FromFile(_file).ToString();
                             Android.Content.Intent cameraIntent = new Android.Content.Intent(Android.Provider.MediaStore.ActionImageCapture);
                             cameraIntent.PutExtra(Android.Provider.MediaStore.ExtraOutput, Android.Net.Uri.FromFile(_file));
                             cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
@@ -129,7 +129,7 @@ namespace eHR.Droid
                                 Android.OS.StrictMode.SetVmPolicy((new VmPolicy.Builder()).Build());
                                 CreateDirectoryForPictures();
                                 _file = new Java.IO.File(_dir, String.Format("ehr_{0}.jpg", Guid.NewGuid()));
-                                activity.mCameraPhotoPath = "file:" + Android.Net.Uri.FromFile(_file);
+                                activity.mCameraPhotoPath = Android.Net.Uri.FromFile(_file).ToString();
                                 Android.Content.Intent cameraIntent = new Android.Content.Intent(Android.Provider.MediaStore.ActionImageCapture);
                                 cameraIntent.PutExtra(Android.Provider.MediaStore.ExtraOutput, Android.Net.Uri.FromFile(_file));
                                 cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);

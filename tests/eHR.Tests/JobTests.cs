@@ -1,5 +1,8 @@
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Android.Content;
+using Android.Provider;
 using eHR.Droid;
 using Xunit;
 
@@ -46,6 +49,43 @@ namespace eHR.Tests
             ScreenAfterLaunch("page: https://portal.example/leave.html", "activity: android.intent.action.VIEW https://portal.example/PayslipResult_download?month=11",
                 Downloaded, "page: https://portal.example/payslip.html");
             Assert.Equal("https://portal.example/payslip.html", Phone.Activity.Browser.Url);
+        }
+    
+        [Fact]
+        public void GalleryPickReachesThePageAndBackingOutFreesTheInput()
+        {
+            Phone.Start();
+            Phone.Do("file image/*");
+            Phone.Do("tap Select Gallery");
+            Phone.Do("pick content://media/external/images/media/7");
+            Phone.Do("file image/*");
+            Phone.Do("tap Select Gallery");
+            Phone.Do("back");
+
+            var chooser = "activity for result 1: android.intent.action.CHOOSER android.intent.extra.INTENT=[android.intent.action.GET_CONTENT image/* "
+                + "android.intent.category.OPENABLE android.intent.extra.MIME_TYPES=[image/*]] android.intent.extra.TITLE=[File Chooser]";
+            var dialog = "dialog: Add attachment |  | Select Gallery / Take photo";
+            ScreenAfterLaunch(dialog, chooser, "page gets: content://media/external/images/media/7", dialog, chooser, "page gets: null");
+        }
+
+        [Fact]
+        public void CameraPhotoAfterThePermissionPromptReachesThePageAsItsFileUri()
+        {
+            // The page's dialog handler awaits the permission answer; without a test context its rest runs at once.
+            SynchronizationContext.SetSynchronizationContext(null);
+            Phone.Start();
+            Phone.Do("file image/*");
+            Phone.Do("tap Take photo");
+            Assert.Equal("system asks: android.permission.CAMERA", Context.Screen.Last());
+            Phone.Do("allow");
+            var output = (Android.Net.Uri)Phone.Activity.Started.Extras[MediaStore.ExtraOutput];
+            Phone.Do("shoot");
+
+            var photo = new System.Uri(output.ToString()).LocalPath;
+            Assert.Matches(@"Pictures/eHR/ehr_[0-9a-f-]{36}\.jpg$", photo);
+            Assert.True(File.Exists(photo));
+            Assert.StartsWith("activity for result 0: android.media.action.IMAGE_CAPTURE", Context.Screen[^3]);
+            Assert.Equal(new[] { "broadcast: android.intent.action.MEDIA_SCANNER_SCAN_FILE " + output, "page gets: " + output }, Context.Screen.TakeLast(2));
         }
     }
 }
