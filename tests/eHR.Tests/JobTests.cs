@@ -87,5 +87,28 @@ namespace eHR.Tests
             Assert.StartsWith("activity for result 0: android.media.action.IMAGE_CAPTURE", Context.Screen[^3]);
             Assert.Equal(new[] { "broadcast: android.intent.action.MEDIA_SCANNER_SCAN_FILE " + output, "page gets: " + output }, Context.Screen.TakeLast(2));
         }
+    
+        [Fact]
+        public void CameraRequestIsGrantedForVideoCapture()
+        {
+            Phone.Start();
+            Phone.Do("camera");
+
+            ScreenAfterLaunch("page granted: android.webkit.resource.VIDEO_CAPTURE");
+        }
+
+        [Fact]
+        public void LocationIsAllowedAndOnlyAnAppWithoutPermissionLeadsToItsSettings()
+        {
+            Phone.Start();
+            Phone.Do("location https://portal.example");
+            Phone.Do("tap Settings");
+            Phone.Do("grant android.permission.ACCESS_FINE_LOCATION");
+            Phone.Do("location https://portal.example");
+
+            var allowed = "page location: https://portal.example allow=True retain=False";
+            ScreenAfterLaunch(allowed, "dialog: Location | eHR would like to use your location. Please grant access to the location. | Settings / Cancel",
+                "activity: android.settings.APPLICATION_DETAILS_SETTINGS package:com.example.ehr", allowed);
+        }
     }
 }
