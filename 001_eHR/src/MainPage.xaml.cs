@@ -44,7 +44,7 @@ namespace eHR
                     WebBrowser.Source = ("https://portal.example/attendancereport_menu.html");
 
                 } catch (Exception ex) { 
-                
+                    DisplayAlert("File status", ex.Message, "OK");
                 }
 
             } else if ((e.Url).Contains("PayslipResult_download"))
@@ -61,6 +61,7 @@ namespace eHR
                 }
                 catch (Exception ex)
                 {
+                    DisplayAlert("File status", ex.Message, "OK");
                 }
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.App;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -71,8 +72,12 @@ namespace eHR.Droid
         public override void OnPermissionRequest(PermissionRequest request)
         {
 
-            request.Grant(new[] { PermissionRequest.ResourceVideoCapture });
+            if (FromPortal(request.Origin.ToString()) && request.GetResources().Contains(PermissionRequest.ResourceVideoCapture))
+                request.Grant(new[] { PermissionRequest.ResourceVideoCapture });
+            else
+                request.Deny();
         }
+        static bool FromPortal(string origin) => origin.TrimEnd('/') == "https://portal.example";
         private void CreateDirectoryForPictures()
         {
             _dir = new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures),"eHR");
@@ -86,6 +91,11 @@ namespace eHR.Droid
 
             var items = new[] { "Select Gallery", "Take photo" };
             this.activity.mUploadMessage = filePathCallback;
+            EventHandler cancel = (d, args) =>
+            {
+                activity.mUploadMessage?.OnReceiveValue(null);
+                activity.mUploadMessage = null;
+            };
 
             using (var alert = new AlertDialog.Builder(this.activity))
             {
@@ -113,7 +123,7 @@ namespace eHR.Droid
                             Android.Content.Intent cameraIntent = new Android.Content.Intent(Android.Provider.MediaStore.ActionImageCapture);
                             cameraIntent.PutExtra(Android.Provider.MediaStore.ExtraOutput, Android.Net.Uri.FromFile(_file));
                             cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
-                            cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantWriteUriPermission);
+                            cameraIntent.AddFlags(Android.Content.ActivityFlags.GrantWriteUriPermission);
 
                             activity.StartActivityForResult(cameraIntent, REQUEST_CAMERA);
                         }
@@ -124,7 +134,7 @@ namespace eHR.Droid
 
 
 
-                            if (resultPC.ContainsKey(Permission.Camera))
+                            if (resultPC[Permission.Camera] == PermissionStatus.Granted)
                             {
                                 Android.OS.StrictMode.SetVmPolicy((new VmPolicy.Builder()).Build());
                                 CreateDirectoryForPictures();
@@ -133,23 +143,25 @@ namespace eHR.Droid
                                 Android.Content.Intent cameraIntent = new Android.Content.Intent(Android.Provider.MediaStore.ActionImageCapture);
                                 cameraIntent.PutExtra(Android.Provider.MediaStore.ExtraOutput, Android.Net.Uri.FromFile(_file));
                                 cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
-                                cameraIntent.SetFlags(Android.Content.ActivityFlags.GrantWriteUriPermission);
+                                cameraIntent.AddFlags(Android.Content.ActivityFlags.GrantWriteUriPermission);
 
                                 activity.StartActivityForResult(cameraIntent, REQUEST_CAMERA);
 
 
 
                             }
+                            else
+                                cancel(d, args);
                         }
                     }
                 });
-                alert.Show();
+                alert.Show().CancelEvent += cancel;
             }
             return true;
         }
         public override void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
         {
-            callback.Invoke(origin, true, false);
+            callback.Invoke(origin, FromPortal(origin), false);
 
             if (CanAccessLocation().ToString() == "False")
             {

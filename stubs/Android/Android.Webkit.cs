@@ -1,5 +1,4 @@
-// Stand-in for Android.Webkit: the web view is also the page. For the phone host it follows a link, asks for a
-// file, for the location or for the camera through the installed clients, and prints what the page gets back.
+// Stand-in for Android.Webkit: the web view is also the page, and prints what the page gets back.
 using System;
 using Android.Content;
 
@@ -21,7 +20,10 @@ namespace Android.Webkit
     public class PermissionRequest
     {
         public const string ResourceVideoCapture = "android.webkit.resource.VIDEO_CAPTURE";
+        public Android.Net.Uri Origin { get; internal set; }
+        public string[] GetResources() => new[] { ResourceVideoCapture };
         public void Grant(string[] resources) => Context.Show("page granted: " + string.Join(", ", resources));
+        public void Deny() => Context.Show("page denied: " + Origin);
     }
 
     public class WebChromeClient
@@ -71,7 +73,7 @@ namespace Android.Webkit
 
         public void ShowFileChooser(string acceptTypes) => WebChromeClient.OnShowFileChooser(this, new Answer(), new WebChromeClient.FileChooserParams(acceptTypes.Split(',')));
         public void AskLocation(string origin) => WebChromeClient.OnGeolocationPermissionsShowPrompt(origin, new Answer());
-        public void AskCamera() => WebChromeClient.OnPermissionRequest(new PermissionRequest());
+        public void AskCamera(string origin) => WebChromeClient.OnPermissionRequest(new PermissionRequest { Origin = Android.Net.Uri.Parse(origin) });
 
         class Answer : IValueCallback, GeolocationPermissions.ICallback
         {

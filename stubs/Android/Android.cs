@@ -24,7 +24,6 @@ namespace Android
 
 namespace Android.App
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class ActivityAttribute : Attribute
     {
         public string Label, Icon, Theme;
@@ -109,6 +108,14 @@ namespace Android.App
             return true;
         }
 
+        public event EventHandler CancelEvent;
+
+        public void Cancel()
+        {
+            Shown.Remove(this);
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+        }
+
         public class Builder : IDisposable
         {
             readonly AlertDialog dialog = new AlertDialog();
@@ -129,7 +136,7 @@ namespace Android.App
                 return this;
             }
             public AlertDialog Create() => dialog;
-            public void Show() => dialog.Show();
+            public AlertDialog Show() { dialog.Show(); return dialog; }
             public void Dispose() { }
         }
     }
@@ -183,6 +190,7 @@ namespace Android.Content
         public void SetType(string type) => this.type = type;
         public void SetData(Android.Net.Uri data) => Data = data;
         public void SetFlags(ActivityFlags flags) => this.flags = flags;
+        public void AddFlags(ActivityFlags flags) => this.flags |= flags;
         public void PutExtra(string name, object value) => Extras[name] = value;
 
         public static Intent CreateChooser(Intent target, string title)
@@ -268,7 +276,7 @@ namespace Java.IO
         public File(string path) { Path = path; }
         public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
         public string Path { get; }
-        public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
+        public bool Exists() => Directory.Exists(Path);
         public bool Mkdirs() => Directory.CreateDirectory(Path).Exists;
     }
 }

@@ -1,6 +1,4 @@
-// Stand-in for the Android parts of Xamarin.Essentials, Plugin.Permissions and AndroidX.Core: permission
-// checks read the activity's permission state; a request goes through the activity's system prompt and is
-// completed when the answer is forwarded to Xamarin.Essentials.Platform.OnRequestPermissionsResult.
+// Stand-in for the Android parts of Xamarin.Essentials, Plugin.Permissions and AndroidX.Core: the permissions.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -12,7 +12,6 @@ using AWebView = Android.Webkit.WebView;
 
 namespace Xamarin.Forms
 {
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }

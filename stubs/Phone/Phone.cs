@@ -1,5 +1,4 @@
-// The phone: starts the app's main activity as Android does, then takes one command a line from standard input
-// and prints what the screen shows.
+// The phone: starts the app's main activity as Android does, then takes one command a line.
 using System;
 using System.IO;
 using Android.App;
@@ -30,8 +29,9 @@ public static class Phone
             case "link": Activity.Browser.LoadUrl(arg); break;
             case "file": Activity.Browser.ShowFileChooser(arg); break;
             case "location": Activity.Browser.AskLocation(arg); break;
-            case "camera": Activity.Browser.AskCamera(); break;
+            case "camera": Activity.Browser.AskCamera(arg); break;
             case "tap": if (!AlertDialog.Tap(arg)) Console.WriteLine("no such choice on screen"); break;
+            case "dismiss": AlertDialog.Shown[^1].Cancel(); break;
             case "allow": case "deny": Activity.AnswerPrompt(words[0] == "allow"); break;
             case "grant": Activity.Granted.Add(arg); break;
             case "pick": Activity.Return(Result.Ok, new Intent(null, Android.Net.Uri.Parse(arg))); break;
@@ -40,7 +40,7 @@ public static class Phone
                 File.WriteAllBytes(new Uri(Activity.Started.Extras[MediaStore.ExtraOutput].ToString()).LocalPath, new byte[0]);
                 Activity.Return(Result.Ok, null);
                 break;
-            default: Console.WriteLine("commands: link URL, file TYPE, location ORIGIN, camera, tap TEXT, allow, deny, grant PERMISSION, pick URI, shoot, back"); break;
+            default: Console.WriteLine("unknown command: see the README"); break;
         }
     }
 }

@@ -61,19 +61,25 @@ namespace eHR.Tests
             Phone.Do("file image/*");
             Phone.Do("tap Select Gallery");
             Phone.Do("back");
+            Phone.Do("file image/*");
+            Phone.Do("dismiss");
 
             var chooser = "activity for result 1: android.intent.action.CHOOSER android.intent.extra.INTENT=[android.intent.action.GET_CONTENT image/* "
                 + "android.intent.category.OPENABLE android.intent.extra.MIME_TYPES=[image/*]] android.intent.extra.TITLE=[File Chooser]";
             var dialog = "dialog: Add attachment |  | Select Gallery / Take photo";
-            ScreenAfterLaunch(dialog, chooser, "page gets: content://media/external/images/media/7", dialog, chooser, "page gets: null");
+            ScreenAfterLaunch(dialog, chooser, "page gets: content://media/external/images/media/7", dialog, chooser, "page gets: null", dialog, "page gets: null");
         }
 
         [Fact]
         public void CameraPhotoAfterThePermissionPromptReachesThePageAsItsFileUri()
         {
-            // The page's dialog handler awaits the permission answer; without a test context its rest runs at once.
+            // With no test context the awaited permission answer goes on at once.
             SynchronizationContext.SetSynchronizationContext(null);
             Phone.Start();
+            Phone.Do("file image/*");
+            Phone.Do("tap Take photo");
+            Phone.Do("deny");
+            Assert.Equal("page gets: null", Context.Screen.Last());
             Phone.Do("file image/*");
             Phone.Do("tap Take photo");
             Assert.Equal("system asks: android.permission.CAMERA", Context.Screen.Last());
@@ -92,9 +98,10 @@ namespace eHR.Tests
         public void CameraRequestIsGrantedForVideoCapture()
         {
             Phone.Start();
-            Phone.Do("camera");
+            Phone.Do("camera https://portal.example/");
+            Phone.Do("camera https://other.example");
 
-            ScreenAfterLaunch("page granted: android.webkit.resource.VIDEO_CAPTURE");
+            ScreenAfterLaunch("page granted: android.webkit.resource.VIDEO_CAPTURE", "page denied: https://other.example");
         }
 
         [Fact]
@@ -104,11 +111,11 @@ namespace eHR.Tests
             Phone.Do("location https://portal.example");
             Phone.Do("tap Settings");
             Phone.Do("grant android.permission.ACCESS_FINE_LOCATION");
-            Phone.Do("location https://portal.example");
+            Phone.Do("location https://other.example");
 
-            var allowed = "page location: https://portal.example allow=True retain=False";
-            ScreenAfterLaunch(allowed, "dialog: Location | eHR would like to use your location. Please grant access to the location. | Settings / Cancel",
-                "activity: android.settings.APPLICATION_DETAILS_SETTINGS package:com.example.ehr", allowed);
+            ScreenAfterLaunch("page location: https://portal.example allow=True retain=False", "dialog: Location | eHR would like to use your location. Please grant access to the location. | Settings / Cancel",
+                "activity: android.settings.APPLICATION_DETAILS_SETTINGS package:com.example.ehr",
+                "page location: https://other.example allow=False retain=False");
         }
     }
 }
