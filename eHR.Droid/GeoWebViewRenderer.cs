@@ -26,8 +26,6 @@ namespace eHR.Droid
            
                 base.OnElementChanged(e);
 
-                var Activity = this.Context;
-
                 if (Control != null)
 
                 {
@@ -116,7 +114,7 @@ namespace eHR.Droid
                         if (permissionStatusR == PermissionStatus.Granted)
                         {
 
-                            Android.OS.StrictMode.SetVmPolicy((new VmPolicy.Builder()).Build());
+                            Android.OS.StrictMode.SetVmPolicy(new VmPolicy.Builder().Build());
                             CreateDirectoryForPictures();
                             _file = new Java.IO.File(_dir, String.Format("ehr_{0}.jpg", Guid.NewGuid()));
                             activity.mCameraPhotoPath = Android.Net.Uri.FromFile(_file).ToString();
@@ -136,7 +134,7 @@ namespace eHR.Droid
 
                             if (resultPC[Permission.Camera] == PermissionStatus.Granted)
                             {
-                                Android.OS.StrictMode.SetVmPolicy((new VmPolicy.Builder()).Build());
+                                Android.OS.StrictMode.SetVmPolicy(new VmPolicy.Builder().Build());
                                 CreateDirectoryForPictures();
                                 _file = new Java.IO.File(_dir, String.Format("ehr_{0}.jpg", Guid.NewGuid()));
                                 activity.mCameraPhotoPath = Android.Net.Uri.FromFile(_file).ToString();
@@ -163,13 +161,13 @@ namespace eHR.Droid
         {
             callback.Invoke(origin, FromPortal(origin), false);
 
-            if (CanAccessLocation().ToString() == "False")
+            if (!CanAccessLocation())
             {
                     var AlrtDiaD = new Android.App.AlertDialog.Builder(Xamarin.Forms.Forms.Context);
 
                     AlrtDiaD
                         .SetTitle("Location")
-                        .SetMessage(string.Format("eHR would like to use your location. Please grant access to the location.", origin))
+                        .SetMessage("eHR would like to use your location. Please grant access to the location.")
                         .SetPositiveButton("Settings", (sender, args) =>
                         {
                             Xamarin.Forms.Forms.Context.StartActivity(new Android.Content.Intent(

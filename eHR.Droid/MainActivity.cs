@@ -58,7 +58,6 @@ namespace eHR.Droid
             if (resultCode == Result.Ok)
             {
                 results = new Android.Net.Uri[] { imageUri };
-                results[0] = imageUri;
             }
 
             mUploadCallbackAboveL.OnReceiveValue(results);
@@ -123,13 +122,12 @@ namespace eHR.Droid
                     {
                         return;
                     }
-                    Android.Net.Uri result = data == null || (int)resultCode != -1 ? null : data.Data;
                     mUploadMessage.OnReceiveValue(Android.Webkit.WebChromeClient.FileChooserParams.ParseResult((int)resultCode, data));
                     mUploadMessage = null;
                 }
                 else if (requestCode == PHOTO_REQUEST)
                 {
-                    Android.Net.Uri result = data == null || (int)resultCode != -1 ? null : data.Data;
+                    Android.Net.Uri result = data == null || resultCode != Result.Ok ? null : data.Data;
                     if (mUploadCallbackAboveL != null)
                     {
                         onActivityResultAboveL(requestCode, resultCode, data);

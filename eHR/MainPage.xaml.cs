@@ -13,8 +13,6 @@ namespace eHR
         {
             InitializeComponent();
 
-            UrlWebViewSource urlWebViewSource = new UrlWebViewSource();
-            urlWebViewSource.Url = "https://portal.example/index.html";
 
 
 
@@ -26,38 +24,35 @@ namespace eHR
         private void Webview_Navigating(System.Object sender, WebNavigatingEventArgs e)
         {
             var uri = new Uri(e.Url);
-            var source = e.Source;
 
             // Markers match anywhere in the URL, query included; attendance is checked first, so a
             // URL with both counts as attendance.
-            if ((e.Url).Contains("AttReport_MonthlyAttendanceStaffNew_download"))
+            if (e.Url.Contains("AttReport_MonthlyAttendanceStaffNew_download"))
             {
 
                 try {
-                    var file = uri.Query;
 
                     Device.OpenUri(uri);
                     DisplayAlert("File status", "File has been downloaded", "OK");
 
                     // Setting Source raises Navigating again; the menu URL holds neither marker,
                     // so it is not reopened.
-                    WebBrowser.Source = ("https://portal.example/attendancereport_menu.html");
+                    WebBrowser.Source = "https://portal.example/attendancereport_menu.html";
 
                 } catch (Exception ex) { 
                     DisplayAlert("File status", ex.Message, "OK");
                 }
 
-            } else if ((e.Url).Contains("PayslipResult_download"))
+            } else if (e.Url.Contains("PayslipResult_download"))
             {
 
                 try
                 {
-                    var file = uri.Query;
 
                     Device.OpenUri(uri);
                     DisplayAlert("File status", "File has been downloaded", "OK");
 
-                    WebBrowser.Source = ("https://portal.example/payslip.html");
+                    WebBrowser.Source = "https://portal.example/payslip.html";
                 }
                 catch (Exception ex)
                 {
