@@ -110,8 +110,8 @@ namespace eHR.Droid
                     }
                     else if (args.Which == 1)
                     {
-                        var permissionStatusR = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
-                        if (permissionStatusR == PermissionStatus.Granted)
+                        var permissionStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+                        if (permissionStatus == PermissionStatus.Granted)
                         {
 
                             Android.OS.StrictMode.SetVmPolicy(new VmPolicy.Builder().Build());
@@ -127,12 +127,12 @@ namespace eHR.Droid
                         }
                         else
                         {
-                            var resultPC = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
+                            var permissionResults = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
                             
 
 
 
-                            if (resultPC[Permission.Camera] == PermissionStatus.Granted)
+                            if (permissionResults[Permission.Camera] == PermissionStatus.Granted)
                             {
                                 Android.OS.StrictMode.SetVmPolicy(new VmPolicy.Builder().Build());
                                 CreateDirectoryForPictures();
@@ -163,9 +163,9 @@ namespace eHR.Droid
 
             if (!CanAccessLocation())
             {
-                    var AlrtDiaD = new Android.App.AlertDialog.Builder(Xamarin.Forms.Forms.Context);
+                    var alert = new Android.App.AlertDialog.Builder(Xamarin.Forms.Forms.Context);
 
-                    AlrtDiaD
+                    alert
                         .SetTitle("Location")
                         .SetMessage("eHR would like to use your location. Please grant access to the location.")
                         .SetPositiveButton("Settings", (sender, args) =>
@@ -181,7 +181,7 @@ namespace eHR.Droid
                         });
 
 
-                    AlrtDiaD.Create().Show();
+                    alert.Create().Show();
             }
         }
 
