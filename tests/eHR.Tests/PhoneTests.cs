@@ -8,7 +8,7 @@ using Xunit;
 
 namespace eHR.Tests
 {
-    public class JobTests
+    public class PhoneTests
     {
         const string Downloaded = "dialog: File status | File has been downloaded | OK";
 
